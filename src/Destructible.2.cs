@@ -1,0 +1,4 @@
+using UnityEngine;
+
+// Delegates
+public delegate void DestructibleDamageTakenHandler(int amount, in Vector3 direction);
