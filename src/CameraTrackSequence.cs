@@ -210,7 +210,7 @@ public class CameraTrackSequence : MonoBehaviour
         // With a continuation set, the waypoint raises Completed itself later; the handler
         // unsubscribes after the first call. If it already completed, or has no continuation,
         // completion is applied here when there is no wait.
-        if (Application.isPlaying && (next.Continuation != CameraWaypoint.ContinuationType.None) && !next.CompletedRaised)
+        if (Application.isPlaying && (next.Continuation != CameraSequenceContinuation.Auto) && !next.CompletedRaised)
         {
             next.Completed += HandleSegmentCompleted;
         }
@@ -294,7 +294,7 @@ public class CameraTrackSequence : MonoBehaviour
 
                     // Completion is applied here only when no later Completed event will arrive to
                     // do it.
-                    if (!Application.isPlaying || (startWaypoint.Continuation == CameraWaypoint.ContinuationType.None) || startWaypoint.CompletedRaised)
+                    if (!Application.isPlaying || (startWaypoint.Continuation == CameraSequenceContinuation.Auto) || startWaypoint.CompletedRaised)
                     {
                         OnSegmentCompleted(startWaypoint);
                     }

@@ -42,7 +42,7 @@ public class CameraWaypoint : MonoBehaviour
     private float _decelerationDistance = 0.0f;
 
     [SerializeField]
-    private CameraSequenceContinuation _continuation = CameraSequenceContinuation.Proceed;
+    private CameraSequenceContinuation _continuation = CameraSequenceContinuation.Auto;
 
     [SerializeField]
     private CameraSequenceControlMode _controlMode = CameraSequenceControlMode.Free;

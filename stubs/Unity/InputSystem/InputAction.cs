@@ -1,0 +1,36 @@
+// Stand-in for the Unity engine: a named input action, enabled from the start as project-wide actions
+// are; triggered only in the frame after the host pressed it.
+using System.Collections.Generic;
+
+namespace UnityEngine.InputSystem
+{
+    public sealed class InputAction
+    {
+        internal static readonly Dictionary<string, InputAction> All = new();
+        internal int pressedFrame = -1;
+
+        public string name { get; private set; }
+        public bool enabled { get; private set; } = true;
+        public bool triggered => enabled && pressedFrame == Time.frameCount;
+
+        public void Enable()
+        {
+            enabled = true;
+        }
+
+        public void Disable()
+        {
+            enabled = false;
+        }
+
+        internal static InputAction Find(string actionName)
+        {
+            if (!All.TryGetValue(actionName, out InputAction action))
+            {
+                action = new InputAction { name = actionName };
+                All[actionName] = action;
+            }
+            return action;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine: a UI element that is drawn, with a colour; the click ray stops at
+// an enabled one.
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class Graphic : Behaviour
+    {
+        public Color color { get; set; } = Color.white;
+    }
+}
