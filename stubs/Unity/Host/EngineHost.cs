@@ -26,6 +26,11 @@ namespace UnityEngine
 
         public static bool IsRunning => Application.isPlaying;
 
+        /// <summary>
+        /// The active objects of the loaded scene, in the order they were made.
+        /// </summary>
+        public static IEnumerable<GameObject> SceneObjects => Engine.SceneObjects();
+
         public static Vector2 MousePosition
         {
             get => Mouse.current.position.value;
