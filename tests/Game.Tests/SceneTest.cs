@@ -59,6 +59,11 @@ public abstract class SceneTest
     protected static List<string> Played(AudioSource source) =>
         EngineHost.Sounds.Where(s => s.source == source).Select(s => s.clip.name).ToList();
 
+    protected static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 0.05f)
+    {
+        Assert.True(Vector3.Distance(expected, actual) <= tolerance, $"Expected {expected}, got {actual}");
+    }
+
     protected static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
