@@ -276,4 +276,98 @@ public class LevelObjectTests : SceneTest
         Assert.Equal(3, player.Health.Hp);
         Assert.Equal(new[] { "ammo", "coin", "heal" }, Played(source));
     }
+
+    [Fact]
+    public void TriggerDrivenPropsReactToTheirTriggers()
+    {
+        Trigger trigger = null;
+        Animator bridge = null;
+        Animator grate = null;
+        GameObject padlock = null;
+        Animator cart = null;
+        AudioSource cartSource = null;
+        Light light = null;
+        AudioSource music = null;
+        GameObject target = null;
+        Rigidbody visitor = null;
+        Load(() =>
+        {
+            trigger = Add<Trigger>(Go("Lever"));
+            bridge = Add<BridgeController>(Go("Bridge"), ("_trigger", trigger)).GetComponent<Animator>();
+            padlock = Go("Padlock");
+            grate = Add<FloorGrateController>(Go("Grate"), ("_trigger", trigger), ("_padlock", padlock)).GetComponent<Animator>();
+            GameObject cartObject = Go("Cart");
+            cartSource = Add<AudioSource>(cartObject);
+            cart = Add<CartBumpAnimation>(cartObject, ("_trigger", trigger), ("_audioSource", cartSource), ("_startSound", Clip("roll")),
+                ("_bumpSound", Clip("bump")), ("_gruntSound", Clip("grunt"))).GetComponent<Animator>();
+            GameObject lamp = Go("Lamp");
+            light = Add<Light>(lamp);
+            Add<BlinkingLight>(lamp);
+            Add<BlinkingLightInterrupter>(lamp, ("_trigger", trigger));
+            music = Add<AudioSource>(Go("Music"));
+            music.clip = Clip("theme", 60f);
+            music.volume = 0f;
+            Add<SoundToggler>(music.gameObject, ("_triggers", new[] { trigger }), ("_audioSource", music));
+            target = Go("Trap");
+            target.SetActive(false);
+            GameObject volume = Box("Volume", new Vector3(0f, 0f, 5f), "Default");
+            volume.GetComponent<Collider>().isTrigger = true;
+            Add<ActivateOnEnter>(volume, ("_target", target));
+            visitor = Add<Rigidbody>(Box("Visitor", Vector3.zero, "Default"));
+        });
+        EngineHost.Run(0.25f);
+        Assert.InRange(light.intensity, 0.1f, 0.9f);
+
+        trigger.FireTrigger();
+        Assert.True(bridge.GetBool(Animator.StringToHash("IsDown")));
+        Assert.True(grate.GetBool(Animator.StringToHash("IsUnlocked")));
+        Assert.True(cart.GetBool(Animator.StringToHash("Run")));
+        Assert.Equal(1f, light.intensity);
+        EngineHost.Run(0.5f);
+        Assert.True(padlock == null);
+        Assert.Equal(new[] { "roll" }, Played(cartSource));
+        Assert.InRange(music.volume, 0.5f, 0.8f);
+        Assert.Equal(1f, light.intensity);
+        EngineHost.Run(0.6f);
+        Assert.Equal(new[] { "roll", "bump", "grunt" }, Played(cartSource));
+        Assert.Equal(1f, music.volume);
+
+        trigger.FireTrigger();
+        EngineHost.Run(1f);
+        Assert.False(music.isPlaying);
+
+        visitor.transform.position = new Vector3(0f, 0f, 5f);
+        EngineHost.Frame();
+        Assert.True(target.activeSelf);
+        visitor.transform.position = new Vector3(0f, 0f, 10f);
+        EngineHost.Frame();
+        Assert.False(target.activeSelf);
+    }
+
+    [Fact]
+    public void RandomSoundsNeverRepeatAndWaitForTheirLengthAndMuzzleFlashGoesDark()
+    {
+        AudioSource source = null;
+        MuzzleLight muzzle = null;
+        Load(() =>
+        {
+            source = Add<AudioSource>(Go("Crickets"));
+            Add<RandomizedSoundPlayer>(source.gameObject, ("_audioSource", source), ("_delay", 0.5f),
+                ("_sounds", new[] { Clip("a", 1f), Clip("b", 1f), Clip("c", 1f) }));
+            muzzle = Add<MuzzleLight>(Go("Muzzle"));
+        });
+        Light light = muzzle.GetComponent<Light>();
+        Assert.False(light.enabled);
+
+        muzzle.Flash();
+        EngineHost.Frame();
+        Assert.True(light.enabled);
+        Assert.InRange(light.intensity, 0.5f, 5f);
+        EngineHost.Run(4.45f);
+
+        Assert.False(light.enabled);
+        var played = Played(source);
+        Assert.Equal(3, played.Count);
+        Assert.All(played.Zip(played.Skip(1)), pair => Assert.NotEqual(pair.First, pair.Second));
+    }
 }
