@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine: sends a click to the topmost enabled UI graphic under the point, or
-// the nearest parent of it that handles clicks.
+// Stand-in for the Unity engine: sends a click to the topmost enabled UI graphic under the point that
+// is a raycast target, or to the nearest parent of it that handles clicks.
 using System.Linq;
 using UnityEngine.UI;
 
@@ -13,7 +13,7 @@ namespace UnityEngine.EventSystems
         internal static GameObject Click(Vector2 point)
         {
             Graphic top = Engine.SceneComponents<Graphic>()
-                .LastOrDefault(g => g.enabled && ((RectTransform)g.transform).ScreenRect.Contains(point));
+                .LastOrDefault(g => g.enabled && g.raycastTarget && ((RectTransform)g.transform).ScreenRect.Contains(point));
             for (Transform current = top?.transform; current != null; current = current.parent)
             {
                 IPointerClickHandler handler = current.gameObject.components.OfType<IPointerClickHandler>().FirstOrDefault();
