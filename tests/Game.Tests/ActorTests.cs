@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.Splines;
 using UnityEngine.UI;
 using Xunit;
+using static SceneKit;
 
 /// <summary>
 /// Jobs J21 to J25: the player's health and feedback, enemies and projectiles.

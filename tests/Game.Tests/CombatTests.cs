@@ -3,6 +3,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static SceneKit;
 
 /// <summary>
 /// Jobs J15 to J20: aiming, shooting, hits, the shotgun, reloading, weapon switching and the HUD.

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static SceneKit;
 
 /// <summary>
 /// Jobs J26 to J36: destructibles, pickups, props, sounds, lifetimes, score and utilities.

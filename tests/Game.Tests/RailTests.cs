@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.Splines;
 using UnityEngine.UI;
 using Xunit;
+using static SceneKit;
 
 /// <summary>
 /// Jobs J6 to J14: the camera rail, its gates, the QTE markers, doors and the camera feel.

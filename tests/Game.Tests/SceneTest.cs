@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.InputSystem;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Base of the tests: a fresh engine for each test, and scene building as Unity's loader does it,
-/// with serialized fields set by name.
+/// Base of the tests: a fresh engine for each test; scenes are built with the example's SceneKit, as
+/// Unity's loader does it, with serialized fields set by name.
 /// </summary>
 public abstract class SceneTest
 {
@@ -22,39 +21,6 @@ public abstract class SceneTest
     {
         EngineHost.LoadScene("Test", build);
     }
-
-    protected static GameObject Go(string name, Transform parent = null, string layer = null)
-    {
-        var gameObject = new GameObject(name);
-        if (parent != null)
-        {
-            gameObject.transform.SetParent(parent, false);
-        }
-        if (layer != null)
-        {
-            gameObject.layer = LayerMask.NameToLayer(layer);
-        }
-        return gameObject;
-    }
-
-    protected static T Add<T>(GameObject gameObject, params (string field, object value)[] fields) where T : Component
-    {
-        T component = gameObject.AddComponent<T>();
-        foreach (var (field, value) in fields)
-        {
-            EngineHost.Set(component, field, value);
-        }
-        return component;
-    }
-
-    protected static InputActionReference Action(string name)
-    {
-        var reference = ScriptableObject.CreateInstance<InputActionReference>();
-        reference.name = name;
-        return reference;
-    }
-
-    protected static AudioClip Clip(string name, float length = 0.5f) => new AudioClip(name, length);
 
     protected static List<string> Played(AudioSource source) =>
         EngineHost.Sounds.Where(s => s.source == source).Select(s => s.clip.name).ToList();

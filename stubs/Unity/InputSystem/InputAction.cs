@@ -9,7 +9,6 @@ namespace UnityEngine.InputSystem
         internal static readonly Dictionary<string, InputAction> All = new();
         internal int pressedFrame = -1;
 
-        public string name { get; private set; }
         public bool enabled { get; private set; } = true;
         public bool triggered => enabled && pressedFrame == Time.frameCount;
 
@@ -27,7 +26,7 @@ namespace UnityEngine.InputSystem
         {
             if (!All.TryGetValue(actionName, out InputAction action))
             {
-                action = new InputAction { name = actionName };
+                action = new InputAction();
                 All[actionName] = action;
             }
             return action;

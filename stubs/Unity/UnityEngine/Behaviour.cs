@@ -19,8 +19,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => _enabled && gameObject.activeInHierarchy;
-
         internal virtual void OnEnabledChanged()
         {
         }

@@ -13,6 +13,5 @@ namespace UnityEngine
         public Vector3 extents { get; set; }
         public Vector3 size => extents * 2f;
         public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
     }
 }

@@ -11,6 +11,5 @@ namespace UnityEngine
         public Collider collider { get; }
         public Rigidbody rigidbody => collider.attachedRigidbody;
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 }

@@ -38,9 +38,6 @@ namespace UnityEngine
             return FirstUserLayer + index;
         }
 
-        public static string LayerToName(int layer) =>
-            layer == 0 ? "Default" : layer - FirstUserLayer < s_userLayers.Count && layer >= FirstUserLayer ? s_userLayers[layer - FirstUserLayer] : "";
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

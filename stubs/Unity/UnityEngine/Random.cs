@@ -10,7 +10,7 @@ namespace UnityEngine
             s_random = new System.Random(seed);
         }
 
-        public static float value => (float)s_random.NextDouble();
+        private static float value => (float)s_random.NextDouble();
 
         /// <summary>
         /// The maximum is exclusive, unless it is not above the minimum.

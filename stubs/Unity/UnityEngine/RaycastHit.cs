@@ -8,6 +8,5 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
-        public Transform transform => collider != null ? collider.transform : null;
     }
 }

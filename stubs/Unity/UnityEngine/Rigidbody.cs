@@ -6,7 +6,6 @@ namespace UnityEngine
     {
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
-        public float mass { get; set; } = 1f;
         public Vector3 linearVelocity { get; set; }
         public Vector3 angularVelocity { get; set; }
 
@@ -26,12 +25,12 @@ namespace UnityEngine
                 return;
             }
             Vector3 direction = (offset + Vector3.up * upwardsModifier).normalized;
-            linearVelocity += direction * (explosionForce * (1f - distance / explosionRadius) / mass);
+            linearVelocity += direction * (explosionForce * (1f - distance / explosionRadius));
         }
 
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
-            angularVelocity += torque / mass;
+            angularVelocity += torque;
         }
     }
 }

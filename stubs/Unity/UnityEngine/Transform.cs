@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public bool hasChanged { get; set; }
         public Transform parent => _parent;
-        public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
 
         public Transform root
@@ -71,13 +70,10 @@ namespace UnityEngine
             set => localRotation = _parent is null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles => rotation.eulerAngles;
-
         public Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
 
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 point)
         {
