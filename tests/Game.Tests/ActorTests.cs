@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Splines;
@@ -203,5 +204,24 @@ public class ActorTests : SceneTest
         EngineHost.Run(0.5f);
 
         Assert.Equal(1, dealt);
+    }
+
+    [Fact]
+    public void HealthRaisesItsEventsInOrderAndStopsAtZero()
+    {
+        Health health = null;
+        Load(() => health = Add<Health>(Go("Crate"), ("_maxHp", 3)));
+        var events = new List<string>();
+        health.OnHpChanged += () => events.Add("changed " + health.Hp);
+        health.OnDamaged += () => events.Add("damaged " + health.Hp);
+        health.OnDied += () => events.Add("died");
+
+        health.TakeDamage(2);
+        health.AddHealth(5);
+        Assert.True(health.IsFull());
+        health.TakeDamage(7);
+        health.TakeDamage(1);
+
+        Assert.Equal(new[] { "changed 1", "damaged 1", "changed 3", "changed 0", "damaged 0", "died" }, events);
     }
 }

@@ -277,4 +277,28 @@ public class CombatTests : SceneTest
         EngineHost.Run(0.3f);
         Assert.Equal("000120", _scoreText.text);
     }
+
+    [Fact]
+    public void ReloadLoadsOnlyWhatFitsAndWhatTheInventoryHolds()
+    {
+        LoadCombat(null);
+        for (int i = 0; i < 3; i++)
+        {
+            ShootAt(new Vector3(0f, 0f, 10f));
+        }
+        _player.Inventory.RemoveAmmo(18);
+
+        _player.ReloadActiveWeapon();
+        _player.ReloadActiveWeapon();
+        EngineHost.Run(0.6f);
+        Assert.Equal(5, _pistol.LoadedAmmo);
+        Assert.Equal(0, _player.Inventory.Ammo);
+
+        _player.ReloadActiveWeapon();
+        EngineHost.Run(0.6f);
+        Assert.Equal(1, Played(_weaponSource).Count(s => s == "reload"));
+        Assert.Equal(10, _player.Inventory.AddAmmo(10));
+        Assert.Equal(10, _player.Inventory.AddAmmo(30));
+        Assert.Equal(20, _player.Inventory.Ammo);
+    }
 }

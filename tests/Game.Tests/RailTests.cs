@@ -384,4 +384,28 @@ public class RailTests : SceneTest
         Assert.Equal(0f, billboard.rotation.eulerAngles.x, 1);
         Assert.Equal(90f, billboard.rotation.eulerAngles.y, 1);
     }
+
+    [Fact]
+    public void WaypointCompletesOnceAndASingleTriggerFiresOnce()
+    {
+        CameraWaypoint waypoint = null;
+        Trigger once = null;
+        Load(() =>
+        {
+            AddRig();
+            once = Add<Trigger>(Go("Once"), ("_singleTrigger", true));
+            waypoint = Waypoint("Gate", Vector3.zero, ("_completedTrigger", once));
+        });
+        int completed = 0;
+        int fired = 0;
+        waypoint.Completed += _ => completed++;
+        once.Triggered += () => fired++;
+
+        waypoint.MarkComplete();
+        waypoint.MarkComplete();
+        once.FireTrigger();
+
+        Assert.Equal((1, 1), (completed, fired));
+        Assert.True(once.HasBeenTriggered);
+    }
 }
