@@ -120,10 +120,6 @@ namespace UnityEngine
                 Array.Copy(array, typed, array.Length);
                 value = fieldType.IsArray ? typed : Activator.CreateInstance(fieldType, typed);
             }
-            else if (value is IConvertible && fieldType.IsPrimitive && value.GetType() != fieldType)
-            {
-                value = Convert.ChangeType(value, fieldType);
-            }
             info.SetValue(target, value);
         }
 

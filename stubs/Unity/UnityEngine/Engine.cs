@@ -224,7 +224,6 @@ namespace UnityEngine
                 {
                     WaitForFixedUpdate => afterFixedStep,
                     WaitForSeconds => !afterFixedStep && Time.time >= coroutine.resumeAt && Time.frameCount > coroutine.yieldFrame,
-                    Coroutine other => !afterFixedStep && other.done,
                     _ => !afterFixedStep && Time.frameCount > coroutine.yieldFrame,
                 };
                 if (ready)

@@ -30,9 +30,6 @@ namespace UnityEngine
             return found;
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, LayerMask layerMask) =>
-            Raycast(ray, out hitInfo, maxDistance, layerMask.value);
-
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
         {
             Vector3[] axes = { orientation * Vector3.right, orientation * Vector3.up, orientation * Vector3.forward };

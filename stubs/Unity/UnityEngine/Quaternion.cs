@@ -174,7 +174,5 @@ namespace UnityEngine
             }
             return SlerpUnclamped(from, to, MathF.Min(1f, maxDegreesDelta / angle));
         }
-
-        public override string ToString() => eulerAngles.ToString();
     }
 }

@@ -38,7 +38,5 @@ namespace UnityEngine
 
         public static Vector2 ClampMagnitude(Vector2 vector, float maxLength) =>
             vector.sqrMagnitude > maxLength * maxLength ? vector.normalized * maxLength : vector;
-
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 }
