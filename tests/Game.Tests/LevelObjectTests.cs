@@ -220,7 +220,7 @@ public class LevelObjectTests : SceneTest
             window.AddComponent<BoxCollider>();
             Add<ShatterEffect>(window, ("_shatterTrigger", trigger), ("_shardCount", 10));
         });
-        Assert.Empty(EngineHost.SceneObjects.Where(o => o.name.StartsWith("Shard")));
+        Assert.DoesNotContain(EngineHost.SceneObjects, o => o.name.StartsWith("Shard"));
 
         trigger.FireTrigger();
         GameObject[] shards = EngineHost.SceneObjects.Where(o => o.name.StartsWith("Shard")).ToArray();

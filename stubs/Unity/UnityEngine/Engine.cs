@@ -432,7 +432,7 @@ namespace UnityEngine
         }
 
         private static bool IsSerialized(FieldInfo field) =>
-            !field.IsNotSerialized && !field.IsInitOnly && !typeof(Delegate).IsAssignableFrom(field.FieldType)
+            !field.IsInitOnly && !typeof(Delegate).IsAssignableFrom(field.FieldType)
             && (field.DeclaringType.Assembly == typeof(Engine).Assembly || field.IsPublic || field.IsDefined(typeof(SerializeField)));
 
         private static IEnumerable<FieldInfo> SerializedFields(Type type)
