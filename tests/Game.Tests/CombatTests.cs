@@ -84,14 +84,6 @@ public class CombatTests : SceneTest
         EngineHost.Run(0.5f);
     }
 
-    private static GameObject Box(string name, Vector3 position, string layer, Vector3? size = null)
-    {
-        GameObject box = Go(name, layer: layer);
-        box.transform.position = position;
-        box.AddComponent<BoxCollider>().size = size ?? Vector3.one;
-        return box;
-    }
-
     private void ShootAt(Vector3 point)
     {
         EngineHost.MousePosition = _camera.WorldToScreenPoint(point);

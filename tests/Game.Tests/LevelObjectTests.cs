@@ -68,14 +68,6 @@ public class LevelObjectTests : SceneTest
         Assert.Equal(Color.yellow, TemperatureColor.Evaluate(-1f));
     }
 
-    private static GameObject Box(string name, Vector3 position, string layer = "Destructible")
-    {
-        GameObject box = Go(name, layer: layer);
-        box.transform.position = position;
-        box.AddComponent<BoxCollider>();
-        return box;
-    }
-
     [Fact]
     public void DestructibleScoresEachHitAndWakesWhatRestsOnIt()
     {

@@ -22,6 +22,17 @@ public abstract class SceneTest
         EngineHost.LoadScene("Test", build);
     }
 
+    /// <summary>
+    /// An object with a box collider, on a layer.
+    /// </summary>
+    protected static GameObject Box(string name, Vector3 position, string layer = "Destructible", Vector3? size = null)
+    {
+        GameObject box = SceneKit.Go(name, layer: layer);
+        box.transform.position = position;
+        box.AddComponent<BoxCollider>().size = size ?? Vector3.one;
+        return box;
+    }
+
     protected static List<string> Played(AudioSource source) =>
         EngineHost.Sounds.Where(s => s.source == source).Select(s => s.clip.name).ToList();
 
