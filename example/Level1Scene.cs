@@ -43,9 +43,9 @@ public static class Level1Scene
             ("_noAmmoSounds", new[] { Clip("dry_click") }), ("_reloadSound", Clip("reload", 1f)),
         };
         Weapon pistol = Add<Weapon>(Go("Pistol", cameraObject.transform), weaponFields);
-        SetAll(pistol, ("_fireRate", 3f), ("_magazineCapacity", 8), ("_reloadTime", 1f), ("_shotSound", Clip("pistol_shot")));
+        Set(pistol, ("_fireRate", 3f), ("_magazineCapacity", 8), ("_reloadTime", 1f), ("_shotSound", Clip("pistol_shot")));
         Shotgun shotgun = Add<Shotgun>(Go("Shotgun", cameraObject.transform), weaponFields);
-        SetAll(shotgun, ("_fireRate", 1f), ("_magazineCapacity", 4), ("_reloadTime", 1.5f), ("_shotSound", Clip("shotgun_shot")),
+        Set(shotgun, ("_fireRate", 1f), ("_magazineCapacity", 4), ("_reloadTime", 1.5f), ("_shotSound", Clip("shotgun_shot")),
             ("_pelletCount", 6), ("_spreadAngle", 4f));
 
         Health health = Add<Health>(rig, ("_maxHp", 3));
@@ -74,14 +74,6 @@ public static class Level1Scene
         BuildPauseMenu(canvas.transform);
     }
 
-    private static void SetAll(Object target, params (string field, object value)[] fields)
-    {
-        foreach (var (field, value) in fields)
-        {
-            EngineHost.Set(target, field, value);
-        }
-    }
-
     private static void BuildHud(Transform canvas)
     {
         Add<AmmoUI>(Go("AmmoUI", canvas), ("_currentAmmoText", Text("AmmoLoaded", canvas, new Vector2(500f, -320f))),
@@ -106,7 +98,7 @@ public static class Level1Scene
     {
         GameObject gameObject = Go(name, position: new Vector3(0f, EyeHeight, z));
         CameraWaypoint waypoint = Add<CameraWaypoint>(gameObject, ("_speed", 3f), ("_accelerationDistance", 1f), ("_decelerationDistance", 1f));
-        SetAll(waypoint, fields);
+        Set(waypoint, fields);
         return waypoint;
     }
 

@@ -33,11 +33,16 @@ public static class SceneKit
     public static T Add<T>(GameObject gameObject, params (string field, object value)[] fields) where T : Component
     {
         T component = gameObject.AddComponent<T>();
+        Set(component, fields);
+        return component;
+    }
+
+    public static void Set(Object target, params (string field, object value)[] fields)
+    {
         foreach (var (field, value) in fields)
         {
-            EngineHost.Set(component, field, value);
+            EngineHost.Set(target, field, value);
         }
-        return component;
     }
 
     public static InputActionReference Action(string name)

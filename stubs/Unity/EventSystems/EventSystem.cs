@@ -19,7 +19,7 @@ namespace UnityEngine.EventSystems
                 IPointerClickHandler handler = current.gameObject.components.OfType<IPointerClickHandler>().FirstOrDefault();
                 if (handler != null)
                 {
-                    handler.OnPointerClick(new PointerEventData { position = point });
+                    handler.OnPointerClick(new PointerEventData());
                     return current.gameObject;
                 }
             }

@@ -1,8 +1,7 @@
-// Stand-in for the Unity engine: where the pointer was clicked.
+// Stand-in for the Unity engine: the data of a click.
 namespace UnityEngine.EventSystems
 {
     public sealed class PointerEventData
     {
-        public Vector2 position { get; set; }
     }
 }

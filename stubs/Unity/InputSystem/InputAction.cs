@@ -9,17 +9,18 @@ namespace UnityEngine.InputSystem
         internal static readonly Dictionary<string, InputAction> All = new();
         internal int pressedFrame = -1;
 
-        public bool enabled { get; private set; } = true;
-        public bool triggered => enabled && pressedFrame == Time.frameCount;
+        private bool _enabled = true;
+
+        public bool triggered => _enabled && pressedFrame == Time.frameCount;
 
         public void Enable()
         {
-            enabled = true;
+            _enabled = true;
         }
 
         public void Disable()
         {
-            enabled = false;
+            _enabled = false;
         }
 
         internal static InputAction Find(string actionName)

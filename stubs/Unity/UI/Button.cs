@@ -6,7 +6,7 @@ namespace UnityEngine.UI
 {
     public sealed class Button : MonoBehaviour, IPointerClickHandler
     {
-        public UnityEvent onClick { get; set; } = new UnityEvent();
+        public UnityEvent onClick { get; } = new UnityEvent();
 
         public void OnPointerClick(PointerEventData eventData)
         {

@@ -6,12 +6,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
 
-        public string tag
-        {
-            get => gameObject.tag;
-            set => gameObject.tag = value;
-        }
-
         internal override string GetName() => gameObject.name;
 
         internal override void SetName(string value)

@@ -14,11 +14,7 @@ namespace UnityEngine
         [SerializeField]
         private int _mask;
 
-        public int value
-        {
-            get => _mask;
-            set => _mask = value;
-        }
+        public int value => _mask;
 
         public static implicit operator int(LayerMask mask) => mask._mask;
         public static implicit operator LayerMask(int value) => new LayerMask { _mask = value };

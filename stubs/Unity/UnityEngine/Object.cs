@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: the base of every engine object. A destroyed object equals null.
-using System.Runtime.CompilerServices;
-
 namespace UnityEngine
 {
     public class Object
@@ -40,12 +38,6 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) => !(a == b);
 
         public static implicit operator bool(Object obj) => obj != null;
-
-        public override bool Equals(object other) => ReferenceEquals(this, other);
-
-        public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-
-        public override string ToString() => name;
 
         /// <summary>
         /// Takes effect at the end of the frame.
