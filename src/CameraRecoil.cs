@@ -46,8 +46,8 @@ public sealed class CameraRecoil : MonoBehaviour
         // Kicks add up, so rapid fire stacks recoil until the decay catches up.
         _targetRotation += new Vector3(
             _rotationKick.x,
-            Random.Range(-_randomYaw, _randomYaw),
-            Random.Range(-_randomRoll, _randomRoll)
+            _rotationKick.y + Random.Range(-_randomYaw, _randomYaw),
+            _rotationKick.z + Random.Range(-_randomRoll, _randomRoll)
         );
         _targetPosition += _positionKick;
     }

@@ -33,12 +33,13 @@ public class CameraSequenceSwitch : MonoBehaviour
 
     private void OnDisable()
     {
-        // Handlers are unsubscribed by the same delegate instances. The list is not cleared, so
-        // enabling again adds duplicate pairs.
+        // Handlers are unsubscribed by the same delegate instances, and the list is cleared so
+        // enabling again starts from none.
         foreach (var (trigger, func) in _triggerFuncs)
         {
             trigger.Triggered -= func;
         }
+        _triggerFuncs.Clear();
     }
 
     private void OnDrawGizmos()

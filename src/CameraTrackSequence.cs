@@ -115,6 +115,7 @@ public class CameraTrackSequence : MonoBehaviour
 
     private void OnDisable()
     {
+        StopListeningForCompletion();
     }
 
     private void Update()
@@ -143,9 +144,10 @@ public class CameraTrackSequence : MonoBehaviour
         }
 
         // Enter is called on the first waypoint only for a fresh start, so resuming mid-chain does
-        // not enter it twice.
+        // not enter it twice. The first segment blends by the first waypoint's distance.
         if ((_segmentIndex == 0) && (_cursor == 0.0f))
         {
+            _rotationBlendDistance = GetWaypointByIndex(0).RotationBlendDistance;
             GetWaypointByIndex(0).Enter();
         }
 
@@ -157,6 +159,7 @@ public class CameraTrackSequence : MonoBehaviour
     public void Stop()
     {
         _isPlaying = false;
+        StopListeningForCompletion();
     }
 
     public void TogglePlay()
@@ -237,6 +240,21 @@ public class CameraTrackSequence : MonoBehaviour
         waypoint.Completed -= HandleSegmentCompleted;
     }
 
+    /// <summary>
+    /// A stopped or disabled sequence no longer hears the waypoint it waits on; playing again
+    /// enters that waypoint anew, which subscribes again while it is not completed.
+    /// </summary>
+    private void StopListeningForCompletion()
+    {
+        foreach (var waypoint in _waypoints)
+        {
+            if (waypoint != null)
+            {
+                waypoint.Completed -= HandleSegmentCompleted;
+            }
+        }
+    }
+
     private void Tick(float dt)
     {
         if (_cameraRig == null)
@@ -281,6 +299,11 @@ public class CameraTrackSequence : MonoBehaviour
         ClampSegmentIndex();
 
         var startWaypoint = GetWaypointByIndex(_segmentIndex);
+        if (startWaypoint == null)
+        {
+            return;
+        }
+
         startWaypoint.Tick();
 
         if (_phase == SegmentPhase.Waiting)
@@ -774,13 +797,13 @@ public class CameraTrackSequence : MonoBehaviour
 
         for (var i = 0; i < _waypoints.Length; ++i)
         {
-            var transform = _waypoints[i].transform;
-            if (transform == null)
+            var waypoint = _waypoints[i];
+            if (waypoint == null)
             {
                 continue;
             }
 
-            if (transform.hasChanged)
+            if (waypoint.transform.hasChanged)
             {
                 return true;
             }
@@ -797,13 +820,13 @@ public class CameraTrackSequence : MonoBehaviour
         // hasChanged flags are cleared so the next check sees only later edits.
         for (var i = 0; i < _waypoints.Length; ++i)
         {
-            var transform = _waypoints[i].transform;
-            if (transform == null)
+            var waypoint = _waypoints[i];
+            if (waypoint == null)
             {
                 continue;
             }
 
-            transform.hasChanged = false;
+            waypoint.transform.hasChanged = false;
         }
     }
 
@@ -822,13 +845,13 @@ public class CameraTrackSequence : MonoBehaviour
 
         if (count == 1 || c <= 0.0f)
         {
-            var transform = GetWaypointByIndex(0).transform;
-            if (transform == null)
+            var first = GetWaypointByIndex(0);
+            if (first == null)
             {
                 return (Vector3.zero, Quaternion.identity);
             }
 
-            return (transform.position, CameraBlendUtils.NoRollRotation(transform.rotation));
+            return (first.transform.position, CameraBlendUtils.NoRollRotation(first.transform.rotation));
         }
 
         var index = Mathf.FloorToInt(c);
@@ -836,22 +859,22 @@ public class CameraTrackSequence : MonoBehaviour
 
         if (index >= count - 1)
         {
-            var last = GetWaypointByIndex(count - 1).transform;
+            var last = GetWaypointByIndex(count - 1);
             if (last == null)
             {
                 return (Vector3.zero, Quaternion.identity);
             }
 
-            return (last.position, CameraBlendUtils.NoRollRotation(last.rotation));
+            return (last.transform.position, CameraBlendUtils.NoRollRotation(last.transform.rotation));
+        }
+
+        if (GetWaypointByIndex(index) == null || GetWaypointByIndex(index + 1) == null)
+        {
+            return (Vector3.zero, Quaternion.identity);
         }
 
         var currentWaypoint = GetWaypointByIndex(index).transform;
         var nextWaypoint = GetWaypointByIndex(index + 1).transform;
-
-        if (currentWaypoint == null || nextWaypoint == null)
-        {
-            return (Vector3.zero, Quaternion.identity);
-        }
 
         var samplePosition = Vector3.LerpUnclamped(
             currentWaypoint.position,
@@ -922,8 +945,8 @@ public class CameraTrackSequence : MonoBehaviour
                 Mathf.InverseLerp(0.0f, WaypointCount, i)
             );
 
-            var current = _waypoints[i].transform;
-            var next = _waypoints[i + 1].transform;
+            var current = _waypoints[i];
+            var next = _waypoints[i + 1];
 
             if ((current == null) || next == null)
             {
@@ -931,7 +954,7 @@ public class CameraTrackSequence : MonoBehaviour
             }
 
             Gizmos.color = color;
-            Gizmos.DrawLine(current.position, next.position);
+            Gizmos.DrawLine(current.transform.position, next.transform.position);
         }
 
         Gizmos.color = TemperatureColor.Evaluate(

@@ -5,12 +5,14 @@ public class DestructibleWoodCrate : Destructible
     [SerializeField]
     private GameObject _breakPrefab = null;
 
+    private bool _broken = false;
+
     protected override void OnTakeDamage(int amount, in Vector3 direction)
     {
-        // Break runs on every hit taken while dead, so a crate hit again before it is destroyed
-        // spawns another break prefab.
-        if(IsDead)
+        // The flag stops a second break, because TakeDamage keeps calling this after HP reaches 0.
+        if(IsDead && !_broken)
         {
+            _broken = true;
             Break();
         }
     }

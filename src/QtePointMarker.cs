@@ -50,6 +50,8 @@ public class QtePointMarker : MonoBehaviour, IPointerClickHandler
     private void Awake()
     {
         _rectTransform = (RectTransform) transform;
+        // A canvas set in the scene caches its rect through the setter too.
+        Canvas = _canvas;
         _image = GetComponent<Image>();
         // Stays hidden until the first frame that finds the target on screen.
         _image.enabled = false;

@@ -70,6 +70,16 @@ public class Weapon : MonoBehaviour
         _shootElapsedTime += Time.deltaTime;
     }
 
+    private void OnDisable()
+    {
+        // A reload cut short by disabling loads nothing, and the weapon can reload again.
+        if (_reloading)
+        {
+            StopCoroutine(_reloadCoroutine);
+            _reloading = false;
+        }
+    }
+
     public virtual void Shoot(Ray ray)
     {
         // The ray has unlimited range and reacts to the first collidable hit only.

@@ -292,5 +292,14 @@ public class CombatTests : SceneTest
         Assert.Equal(10, _player.Inventory.AddAmmo(10));
         Assert.Equal(10, _player.Inventory.AddAmmo(30));
         Assert.Equal(20, _player.Inventory.Ammo);
+
+        _player.ReloadActiveWeapon();
+        EngineHost.Run(0.25f);
+        _pistol.gameObject.SetActive(false);
+        _pistol.gameObject.SetActive(true);
+        _player.ReloadActiveWeapon();
+        EngineHost.Run(0.6f);
+        Assert.Equal(6, _pistol.LoadedAmmo);
+        Assert.Equal(19, _player.Inventory.Ammo);
     }
 }

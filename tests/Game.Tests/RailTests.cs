@@ -114,6 +114,21 @@ public class RailTests : SceneTest
     }
 
     [Fact]
+    public void PlayBlendsTheFirstSegmentsRotationBeforeItsEnd()
+    {
+        Load(() =>
+        {
+            AddRig();
+            CameraWaypoint turned = Waypoint("Turned", new Vector3(0f, 0f, 4f));
+            turned.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            Sequence("Track", new[] { Waypoint("Start", Vector3.zero, ("_rotationBlendDistance", 2f)), turned }, ("_playOnStart", true));
+        });
+
+        EngineHost.Run(0.75f);
+        Assert.InRange(_rig.rotation.eulerAngles.y, 30f, 60f);
+    }
+
+    [Fact]
     public void CursorPutsTheRigAtTheSampledPose()
     {
         CameraTrackSequence sequence = null;
@@ -242,11 +257,14 @@ public class RailTests : SceneTest
     public void QteMarkerFollowsItsTargetOnScreenAndReportsClicks()
     {
         Transform target = null;
+        QtePointMarker placed = null;
         Load(() =>
         {
             AddRig();
             target = Go("Target").transform;
             target.position = new Vector3(2f, 1f, 10f);
+            GameObject canvas = EngineHost.SceneObjects.Single(o => o.name == "Canvas");
+            placed = Add<QtePointMarker>(Go("Placed", canvas.transform), ("_target", target), ("_camera", _camera), ("_canvas", canvas.GetComponent<Canvas>()));
         });
         QteMarkerController.Instance.InstantiateQteMarker(target, out QtePointMarker marker);
         int clicks = 0;
@@ -255,6 +273,7 @@ public class RailTests : SceneTest
 
         EngineHost.Frame();
         AssertNear(_camera.WorldToScreenPoint(target.position) - new Vector3(0f, 0f, 10f), marker.transform.position);
+        AssertNear(marker.transform.position, placed.transform.position);
         Assert.True(image.enabled);
         EngineHost.Run(0.1f);
         float scale = marker.transform.localScale.x;
