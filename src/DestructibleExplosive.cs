@@ -35,7 +35,7 @@ public class DestructibleExplosive : Destructible
     private void Explode()
     {
         LayerMask mask = LayerMask.GetMask("Enemies", "Player", "Destructible");
-        InstatiateExplosionPrefab();
+        InstantiateExplosionPrefab();
         // Only the first 32 overlapping colliders are considered, so anything beyond that is
         // missed.
         Collider[] results = new Collider[32];
@@ -99,7 +99,7 @@ public class DestructibleExplosive : Destructible
         }
     }
 
-    private void InstatiateExplosionPrefab()
+    private void InstantiateExplosionPrefab()
     {
         if (_explosionPrefab == null)
         {

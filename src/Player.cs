@@ -15,7 +15,7 @@ public class Player : MonoBehaviour
     public Inventory Inventory;
     public WeaponManager WeaponManager;
     public Health Health;
-    private float _ivulnerabilityTimer;
+    private float _invulnerabilityTimer;
 
     public event Action IsInvulnerableChanged;
 
@@ -30,8 +30,8 @@ public class Player : MonoBehaviour
         // Only counts down while invulnerable; the timer is reset on each hit.
         if (Health.IsInvulnerable)
         {
-            _ivulnerabilityTimer -= Time.deltaTime;
-            if (_ivulnerabilityTimer <= 0)
+            _invulnerabilityTimer -= Time.deltaTime;
+            if (_invulnerabilityTimer <= 0)
             {
                 Health.IsInvulnerable = false;
                 // Raised only on a real state change, so listeners see exactly one off per window.
@@ -74,7 +74,7 @@ public class Player : MonoBehaviour
             return;
         }
 
-        _ivulnerabilityTimer = _invulnerabilityTime;
+        _invulnerabilityTimer = _invulnerabilityTime;
         Health.IsInvulnerable = true;
         IsInvulnerableChanged?.Invoke();
     }
