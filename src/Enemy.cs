@@ -132,8 +132,8 @@ public class Enemy : MonoBehaviour
             }
         }
 
-        Vector3 tangent = (Vector3)Paths.EvaluateTangent(_pathIndex, t);
-        Vector3 targetPosition = (Vector3)Paths.EvaluatePosition(_pathIndex, t);
+        Vector3 tangent = Paths.EvaluateTangent(_pathIndex, t);
+        Vector3 targetPosition = Paths.EvaluatePosition(_pathIndex, t);
         Vector3 groundedTargetPosition = targetPosition + Vector3.up * _groundOffset;
 
         // Box in front of the *actual* forward direction
@@ -218,7 +218,7 @@ public class Enemy : MonoBehaviour
 
         transform.position = (Vector3)pos + Vector3.up * _groundOffset;
 
-        Vector3 flatDirStart = Vector3.ProjectOnPlane((Vector3)tan, Vector3.up);
+        Vector3 flatDirStart = Vector3.ProjectOnPlane(tan, Vector3.up);
         if (flatDirStart != Vector3.zero)
         {
             transform.rotation = Quaternion.LookRotation(flatDirStart, Vector3.up);

@@ -13,7 +13,7 @@ public class RetryPanel : MonoBehaviour
     [SerializeField] private TextMeshProUGUI _scoreText;
 
 
-    public static RetryPanel? Instance { get; private set; }
+    public static RetryPanel Instance { get; private set; }
 
     public void Awake()
     {

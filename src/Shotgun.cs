@@ -25,7 +25,7 @@ public class Shotgun : Weapon
 
             // Rays start at the gun but bend around the aim ray's direction, so each pellet hits
             // separately.
-            if (Physics.Raycast(new Ray(transform.position, finalDirection), out var hitInfo, float.PositiveInfinity, (int)_collidableLayers))
+            if (Physics.Raycast(new Ray(transform.position, finalDirection), out var hitInfo, float.PositiveInfinity, _collidableLayers))
             {
                 OnProjectileHit(ray, hitInfo);
             }
