@@ -38,7 +38,7 @@ public class Player : MonoBehaviour
                 IsInvulnerableChanged?.Invoke();
             }
         }
-        }
+    }
 
     public void ReloadActiveWeapon()
     {
@@ -60,7 +60,6 @@ public class Player : MonoBehaviour
                     {
                         Debug.LogError("Used ammo mismatch. Inventory ammo is incorrect!");
                     }
-                    return;
                 }
             );
         }

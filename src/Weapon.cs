@@ -262,10 +262,9 @@ public class Weapon : MonoBehaviour
 
     private void PlayShotSound()
     {
-        float randomPitch = Random.Range(_shotSoundPitchMin, _shotSoundPitchMax);
         // The pitch is set on the shared source, so the other sounds reset it to 1 before they
         // play.
-        _audioSource.pitch = randomPitch;
+        _audioSource.pitch = Random.Range(_shotSoundPitchMin, _shotSoundPitchMax);
         _audioSource.PlayOneShot(_shotSound);
     }
 
@@ -287,6 +286,6 @@ public class Weapon : MonoBehaviour
     private IEnumerator SpawnWithDelay(GameObject prefab, Vector3 pos, Quaternion rot, float delay)
     {
         yield return new WaitForSeconds(delay);
-        var instance = Instantiate(prefab, pos, rot);
+        Instantiate(prefab, pos, rot);
     }
 }
