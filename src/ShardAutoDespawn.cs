@@ -40,9 +40,9 @@ public sealed class ShardAutoDespawn : MonoBehaviour
         {
             elapsedTime += Time.deltaTime;
 
-            var alpha = elapsedTime / _fadeDuration;
+            var progress = elapsedTime / _fadeDuration;
             // Alpha only shows if the material's shader supports transparency.
-            color.a = Mathf.Lerp(1f, 0f, alpha);
+            color.a = Mathf.Lerp(1f, 0f, progress);
             _material.color = color;
 
             yield return null;
