@@ -7,7 +7,7 @@ using Xunit;
 using static SceneKit;
 
 /// <summary>
-/// Jobs J21 to J25: the player's health and feedback, enemies and projectiles.
+/// The player's health and feedback, enemies and projectiles.
 /// </summary>
 public class ActorTests : SceneTest
 {

@@ -6,7 +6,7 @@ using Xunit;
 using static SceneKit;
 
 /// <summary>
-/// Jobs J15 to J20: aiming, shooting, hits, the shotgun, reloading, weapon switching and the HUD.
+/// Aiming, shooting, hits, the shotgun, reloading, weapon switching and the HUD.
 /// </summary>
 public class CombatTests : SceneTest
 {

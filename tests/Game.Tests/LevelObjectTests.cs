@@ -4,7 +4,7 @@ using Xunit;
 using static SceneKit;
 
 /// <summary>
-/// Jobs J26 to J36: destructibles, pickups, props, sounds, lifetimes, score and utilities.
+/// Destructibles, pickups, props, sounds, lifetimes, score and utilities.
 /// </summary>
 public class LevelObjectTests : SceneTest
 {

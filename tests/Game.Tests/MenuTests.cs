@@ -7,8 +7,7 @@ using Xunit;
 using static SceneKit;
 
 /// <summary>
-/// Jobs J1 to J5 and J37: the main menu, the pause, win and death screens, the retry panel and the
-/// scene info.
+/// The main menu, the pause, win and death screens, the retry panel and the scene info.
 /// </summary>
 public class MenuTests : SceneTest
 {

@@ -8,7 +8,7 @@ using Xunit;
 using static SceneKit;
 
 /// <summary>
-/// Jobs J6 to J14: the camera rail, its gates, the QTE markers, doors and the camera feel.
+/// The camera rail, its gates, the QTE markers, doors and the camera feel.
 /// </summary>
 public class RailTests : SceneTest
 {
