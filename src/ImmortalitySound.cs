@@ -18,7 +18,7 @@ public class ImmortalitySound : MonoBehaviour
 
     private void OnEnable()
     {
-        _player.IsInvulnerableChanged += HandleIsImmortalChanged;
+        _player.IsInvulnerableChanged += HandleIsInvulnerableChanged;
     }
 
     /// <summary>
@@ -26,10 +26,10 @@ public class ImmortalitySound : MonoBehaviour
     /// </summary>
     private void OnDisable()
     {
-        _player.IsInvulnerableChanged -= HandleIsImmortalChanged;
+        _player.IsInvulnerableChanged -= HandleIsInvulnerableChanged;
     }
 
-    private void HandleIsImmortalChanged()
+    private void HandleIsInvulnerableChanged()
     {
         if (_player.IsInvulnerable)
         {
