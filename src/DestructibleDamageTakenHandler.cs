@@ -1,4 +1,3 @@
 using UnityEngine;
 
-// Delegates
 public delegate void DestructibleDamageTakenHandler(int amount, in Vector3 direction);
